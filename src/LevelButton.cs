@@ -106,7 +106,7 @@ public class LevelButton : MonoBehaviour {
     /// </summary>
     public void LoadLevel()
     {
-        DataContainer.instance.gameMode = DataContainer.GameModes.CAREER;
+        DataContainer.instance.gameMode = DataContainer.GameModes.LEVEL;
 
         switch (GameMaster.instance.gameRegime)
         {

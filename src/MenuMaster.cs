@@ -112,9 +112,7 @@ public class MenuMaster : MonoBehaviour, IMessaging, ISingleton
                     
                     if (DataContainer.instance.gameMode == DataContainer.GameModes.LEVEL)
                     {
-                        // Always indexes by the free-regime level counter, whatever regime is
-                        // active.
-                        string[] curTutorMessage = new string[] { DataContainer.instance.levelSettings[DataContainer.instance.currentLevelFreeRegime].tutorial };
+                        string[] curTutorMessage = new string[] { DataContainer.instance.levelSettings[GameMaster.instance.gameLevel].tutorial };
                         UIMaster.instance.tutorCanvas.UpdateTutorText( curTutorMessage);
                     }
                     else

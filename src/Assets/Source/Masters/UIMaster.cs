@@ -422,9 +422,7 @@ namespace Assets.Source.Masters
                     break;
             }
             Audio.AudioMaster.instance.ButtonClick();
-            // The tutorial text always comes from the free-regime index, whatever regime advanced
-            // above.
-            string[] curTutorMessage = new string[] { DataContainer.instance.levelSettings[DataContainer.instance.currentLevelFreeRegime].tutorial };
+            string[] curTutorMessage = new string[] { DataContainer.instance.levelSettings[GameMaster.instance.gameLevel].tutorial };
             tutorCanvas.UpdateTutorText(curTutorMessage);
             // Goes through the ad or loading step and then the level tutorial.
             GameMaster.instance.ChangeGameState(GameMaster.GameState.ShowAdStart);

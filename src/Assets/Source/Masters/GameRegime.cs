@@ -1,0 +1,9 @@
+namespace Assets.Source.Masters
+{
+    public enum GameRegime
+    {
+        Free,
+        Time,
+        Rivals
+    }
+}
