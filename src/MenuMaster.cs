@@ -31,7 +31,7 @@ public class MenuMaster : MonoBehaviour, IMessaging, ISingleton
         // the StartMenu state is raised.
         Assets.Source.Masters.GameMaster.instance.ChangeGameState(Assets.Source.Masters.GameMaster.GameState.StartMenu);
         // The key only marks that the game has run before; its stored value is never read. The
-        // flag set here is recomputed on the first LevelsMenu visit.
+        // flag set here is kept for the first-run setup on the first LevelsMenu visit.
         if (!PlayerPrefs.HasKey("FirstRun"))
         {
             DataContainer.instance.firstRun = true;
@@ -57,9 +57,10 @@ public class MenuMaster : MonoBehaviour, IMessaging, ISingleton
                 break;
             case GameMaster.GameState.LevelsMenu:
 
-                // On the first LevelsMenu visit this sets the key and marks a first run. Every
-                // later visit clears the flag, so the reset below runs at most once per install.
-                if (!PlayerPrefs.HasKey("FirstRun"))
+                // A first run is marked by Start, or here while the key is missing. The setup
+                // below clears the flag and later visits find the key, so the reset below runs at
+                // most once per install.
+                if (!PlayerPrefs.HasKey("FirstRun") || DataContainer.instance.firstRun)
                 {
                     DataContainer.instance.firstRun = true;
                     PlayerPrefs.SetInt("FirstRun", 0);
@@ -210,7 +211,7 @@ public class MenuMaster : MonoBehaviour, IMessaging, ISingleton
 
         // The tutorial and the menus stop the base loops, while the HUD, pause and loading screens
         // restart them. Play() restarts each source from the beginning.
-        if (screen == UIStartMenu || screen == UILevelsMenu || screen == winScreen || screen == winScreenRivals || screen == loseScreen || screen == tutorial.gameObject)
+        if (screen == UIStartMenu || screen == UILevelsMenu || screen == ChangeModeMenu || screen == winScreen || screen == winScreenRivals || screen == loseScreen || screen == tutorial.gameObject)
         {
             if (AudioMaster.instance.basesAudios.Length > 0)
             {

@@ -57,6 +57,10 @@ public class GameTests
     public void LevelsMenu_LocksLevelsByRegime()
     {
         Assert.Contains("screens: ChangeModeMenu", Play("click Play"));
+        Assert.False(AudioMaster.instance.basesAudios[0].isPlaying);
+        // A new install: the first visit runs the first-run setup and resets the scene's progress.
+        Assert.True(DataContainer.instance.showControlsSetup);
+        Assert.Equal(DataContainer.LevelSettings.LevelState.Close, DataContainer.instance.levelSettings[1].stateInFreeRegime);
         string[] report = Play("click Time");
 
         Assert.Contains("screens: UILevelsMenu", report);
@@ -77,10 +81,10 @@ public class GameTests
     [Fact]
     public void PlayLevel_LoadsThenTutorialsThenCountdownAndTimer()
     {
-        Assert.Contains("screens: loadingScreen", Play("click Play", "click Free", "click Level2", "wait 0.4"));
+        Assert.Contains("screens: loadingScreen", Play("click Play", "click Free", "click Level1", "wait 0.4"));
         Assert.Contains("  TutorialText: Steer with the arrows and drive with the pedals.", Play("wait 0.2"));
         Assert.Contains("  TutorialText: Crashes count: too many and the level is lost.", Play("click Next"));
-        Assert.Contains("  TutorialText: Cross the river without crashing.", Play("click Next"));
+        Assert.Contains("  TutorialText: Reach the flag before the time runs out.", Play("click Next"));
 
         string[] report = Play("click Next", "wait 0.1");
         Assert.Contains("screens: UIGame", report);
@@ -254,7 +258,8 @@ public class GameTests
     [Fact]
     public void NextLevel_DoesNotGoPastTheLastLevel()
     {
-        StartLevel("Free", "Level2");
+        StartLevel("Free", "Level1");
+        Play("call UIMaster.UpdateWinScreen 150 50 45", "click Next", "wait 1", "click Next");
         Play("call UIMaster.UpdateWinScreen 150 50 45", "click Next", "wait 1", "click Next");
         Play("call UIMaster.UpdateWinScreen 150 50 45");
         Assert.False(UIMaster.instance.nextLevelButton.interactable);
@@ -271,6 +276,7 @@ public class GameTests
         StartLevel("Free", "Level1");
         Assert.StartsWith("car: hidden", Line(Play("click Pause", "click Menu"), "car:"));
         Assert.Contains("screens: ChangeModeMenu", Play("wait 0"));
+        Assert.False(DataContainer.instance.showMainTutorial);
 
         Play("click Rivals", "click Rival1", "wait 1", "click Next", "call UIMaster.UpdateWinScreen 150 50 45");
         string[] report = Play("click Rivals");
