@@ -29,7 +29,7 @@ public class MenuMaster : MonoBehaviour, IMessaging, ISingleton
         AudioMaster.instance.RecreateSources();
         // Runs in Start, not Awake, so the subscription made in OnEnable is already in place when
         // the StartMenu state is raised.
-        Assets.Source.Masters.GameMaster.instance.ChangeGameState(Assets.Source.Masters.GameMaster.GameState.StartMenu);
+        GameMaster.instance.ChangeGameState(GameMaster.GameState.StartMenu);
         // The key only marks that the game has run before; its stored value is never read. The
         // flag set here is kept for the first-run setup on the first LevelsMenu visit.
         if (!PlayerPrefs.HasKey("FirstRun"))
@@ -47,9 +47,9 @@ public class MenuMaster : MonoBehaviour, IMessaging, ISingleton
     void GameStateChanged(object val)
     {
         Debug.Log("Current game state: " + val.ToString());
-        // The event carries the state boxed as an object, so it is unboxed as int first and then
-        // cast to the enum. The payload must be an int or the enum's own boxed value.
-        GameMaster.GameState state = (Assets.Source.Masters.GameMaster.GameState)((int)val);
+        // The event carries the state boxed as an object. The payload must be an int or the enum's
+        // own boxed value.
+        GameMaster.GameState state = (GameMaster.GameState)val;
         switch (state)
         {
             case GameMaster.GameState.StartMenu:
@@ -100,7 +100,7 @@ public class MenuMaster : MonoBehaviour, IMessaging, ISingleton
                     // screen of this pass. The tutorial returns to LevelTutorial, which then takes
                     // the per-level branch because the flag is cleared below.
                     GameMaster.instance.ChangeGameState(GameMaster.GameState.GameTutorial);
-                    tutorial.nextState = Assets.Source.Masters.GameMaster.GameState.LevelTutorial;
+                    tutorial.nextState = GameMaster.GameState.LevelTutorial;
                     tutorial.UpdateTutorText(DataContainer.instance.gameTutorialMessages);
                     ShowScreen(tutorial.gameObject);
                     DataContainer.instance.showMainTutorial = false;
@@ -120,7 +120,7 @@ public class MenuMaster : MonoBehaviour, IMessaging, ISingleton
                     {
                         UIMaster.instance.tutorCanvas.UpdateTutorText(DataContainer.instance.freerideTutorialMessages);
                     }
-                    tutorial.nextState = Assets.Source.Masters.GameMaster.GameState.StartLevel;
+                    tutorial.nextState = GameMaster.GameState.StartLevel;
                     ShowScreen(tutorial.gameObject);
                     UIGame.SetActive(true);
                 }

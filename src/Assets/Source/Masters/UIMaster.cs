@@ -267,7 +267,7 @@ namespace Assets.Source.Masters
                 GameMaster.instance.playerCarGO.GetComponent<RCCCarControllerV2>().steeringWheelControl = false;
                 GameMaster.instance.playerCarGO.GetComponent<RCCCarControllerV2>().useAccelerometerForSteer = false;
             }
-            else if (DataContainer.instance.controlType == Assets.Source.DataControl.GameData.DataContainer.ControlTypes.WHEEL)
+            else if (DataContainer.instance.controlType == DataContainer.ControlTypes.WHEEL)
             {
                 steeringWheel.gameObject.SetActive(true);
                 foreach (var arrow in arrows)
@@ -277,7 +277,7 @@ namespace Assets.Source.Masters
                 GameMaster.instance.playerCarGO.GetComponent<RCCCarControllerV2>().steeringWheelControl = true;
                 GameMaster.instance.playerCarGO.GetComponent<RCCCarControllerV2>().useAccelerometerForSteer = false;
             }
-            else if (DataContainer.instance.controlType == Assets.Source.DataControl.GameData.DataContainer.ControlTypes.GYRO)
+            else if (DataContainer.instance.controlType == DataContainer.ControlTypes.GYRO)
             {
                 steeringWheel.gameObject.SetActive(false);
                 foreach (var arrow in arrows)
@@ -320,7 +320,7 @@ namespace Assets.Source.Masters
             }
             GameMaster.instance.playerCarGO.GetComponent<RCCCarControllerV2>().steeringWheelControl = true;
             GameMaster.instance.playerCarGO.GetComponent<RCCCarControllerV2>().useAccelerometerForSteer = false;
-            DataContainer.instance.controlType = Assets.Source.DataControl.GameData.DataContainer.ControlTypes.WHEEL;
+            DataContainer.instance.controlType = DataContainer.ControlTypes.WHEEL;
 
             StartCoroutine(kostilEnumerator());
         }
@@ -333,7 +333,7 @@ namespace Assets.Source.Masters
                 arrow.SetActive(false);
             }
             GameMaster.instance.playerCarGO.GetComponent<RCCCarControllerV2>().useAccelerometerForSteer = true;
-            DataContainer.instance.controlType = Assets.Source.DataControl.GameData.DataContainer.ControlTypes.GYRO;
+            DataContainer.instance.controlType = DataContainer.ControlTypes.GYRO;
             StartCoroutine(kostilEnumerator());
         }
 
@@ -346,7 +346,7 @@ namespace Assets.Source.Masters
             }
             GameMaster.instance.playerCarGO.GetComponent<RCCCarControllerV2>().steeringWheelControl = false;
             GameMaster.instance.playerCarGO.GetComponent<RCCCarControllerV2>().useAccelerometerForSteer = false;
-            DataContainer.instance.controlType = Assets.Source.DataControl.GameData.DataContainer.ControlTypes.ARROW;
+            DataContainer.instance.controlType = DataContainer.ControlTypes.ARROW;
             StartCoroutine(kostilEnumerator());
         }
 
