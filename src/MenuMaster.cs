@@ -245,8 +245,6 @@ public class MenuMaster : MonoBehaviour, IMessaging, ISingleton
         {
             AudioMaster.instance.BGSource.Stop();
         }
-
-        return;
     }
 
     #region ISingleton implementation

@@ -125,11 +125,6 @@ namespace Assets.Source.Masters
 
         public void StartGame()
         {
-
-            // This local is always true at the check below, so the countdown restarts on every
-            // call.
-            bool first = true;
-
             CraneUI.SetActive(false);
 
             foreach (var item in timerTexts)
@@ -164,14 +159,10 @@ namespace Assets.Source.Masters
 
             }
             ApplyControls();
-            if(first)
-            {
-                // Stops every coroutine on this component, including any earlier countdown or
-                // control-switch routine, so only one countdown runs at a time.
-                StopAllCoroutines();
-                StartCoroutine(LevelBGMusicOn());
-                first = false;
-            }
+            // Stops every coroutine on this component, including any earlier countdown or
+            // control-switch routine, so only one countdown runs at a time.
+            StopAllCoroutines();
+            StartCoroutine(LevelBGMusicOn());
         }
 
         private IEnumerator LevelBGMusicOn()
