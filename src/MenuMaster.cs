@@ -215,9 +215,9 @@ public class MenuMaster : MonoBehaviour, IMessaging, ISingleton
         {
             if (AudioMaster.instance.basesAudios.Length > 0)
             {
-                foreach (AudioSource athis in AudioMaster.instance.basesAudios)
+                foreach (AudioSource baseAudio in AudioMaster.instance.basesAudios)
                 {
-                    athis.Stop();
+                    baseAudio.Stop();
                 }
             }
         }
@@ -226,9 +226,9 @@ public class MenuMaster : MonoBehaviour, IMessaging, ISingleton
             if (AudioMaster.instance.basesAudios.Length > 0)
             {
                 AudioMaster.instance.levelResultSource.Stop();
-                foreach (AudioSource athis in AudioMaster.instance.basesAudios)
+                foreach (AudioSource baseAudio in AudioMaster.instance.basesAudios)
                 {
-                    athis.Play();
+                    baseAudio.Play();
                 }
             }
         }

@@ -111,15 +111,15 @@ namespace Assets.Source.Masters
             inputs[0].gameObject.GetComponent<Image>().enabled = true;
         }
 
-        public void GearBoxEnable(bool param)
+        public void GearBoxEnable(bool enable)
         {
             if (gearboxR.activeSelf)
             {
-                gearboxR.GetComponent<Button>().enabled = param; 
+                gearboxR.GetComponent<Button>().enabled = enable; 
             }
             if (gearboxD.activeSelf)
             {
-                gearboxD.GetComponent<Button>().enabled = param;
+                gearboxD.GetComponent<Button>().enabled = enable;
             }
         }
 
