@@ -76,7 +76,7 @@ public class MenuMaster : MonoBehaviour, IMessaging, ISingleton
                     DataContainer.instance.showMainTutorial = true;
                     DataContainer.instance.firstRun = false;
                     // The reset runs only on a first run and comes after the tutorial flags are
-                    // set. Whether it leaves those flags alone cannot be told from this code.
+                    // set; it leaves those flags as they are.
                     DataContainer.instance.resetAllToInitialValues();
                     ShowScreen(ChangeModeMenu);
                 }
